@@ -914,7 +914,7 @@ namespace Control_Panel_X_TEX
             Directory.CreateDirectory(path);
             // The file name is the material text plus ".xtex", so characters not allowed in a file
             // name make FileStream throw, which writeAll reports.
-            FileStream fs = new FileStream(path + "\\" + comboBox_material.Text + ".xtex", FileMode.Create);
+            FileStream fs = new FileStream(path + "/" + comboBox_material.Text + ".xtex", FileMode.Create);
             StreamWriter w = new StreamWriter(fs);
             string line;
 

@@ -15,7 +15,7 @@ namespace Control_Panel_X_TEX
 		{
 			OpenFileDialog openFileDialog1 = new OpenFileDialog();
 			openFileDialog1.Title = "Project Name";
-			string foldernames = Directory.GetCurrentDirectory() + @"\Projects";
+			string foldernames = Directory.GetCurrentDirectory() + "/Projects";
 			openFileDialog1.InitialDirectory = foldernames;
 			openFileDialog1.Filter = "XTEX Files (*.xtex)|*.xtex|All Files (*.*)|*.*";
 			openFileDialog1.FilterIndex = 1;
@@ -29,7 +29,7 @@ namespace Control_Panel_X_TEX
 				{
 					string file_name = Path.GetFileName(openFileDialog1.FileName);
 					string path_name = openFileDialog1.FileName;
-					string dir_name = Path.GetDirectoryName(path_name);
+					string dir_name = Path.GetDirectoryName(path_name).Replace('\\', '/');
 
 					// The project is the folder under ProjectDir that contains the chosen file. An
 					// empty result, or a folder outside ProjectDir, is rejected below.
@@ -617,7 +617,7 @@ namespace Control_Panel_X_TEX
 
 		private void button_help_Click(object sender, System.EventArgs e)
 		{
-			const string docName = @"Help\X-TEX-Help.pdf";
+			const string docName = "Help/X-TEX-Help.pdf";
 			if (file_exist(docName, false, true, false))
 			{
 				try
@@ -666,7 +666,7 @@ namespace Control_Panel_X_TEX
 		{
 			string temp_file = ProjectDir + textBox_project.Text + Form1.temp_data;
 			string fit_temp_file = ProjectDir + textBox_project.Text + Form1.fit_temp_data;
-			string temp = ProjectDir + textBox_project.Text + @"\temp.dat";
+			string temp = ProjectDir + textBox_project.Text + "/temp.dat";
 			string ori_file = ProjectDir + textBox_project.Text + Form1.texture_data;
 			string fit_file = ProjectDir + textBox_project.Text + Form1.fit_texture_data;
 
@@ -732,7 +732,7 @@ namespace Control_Panel_X_TEX
 		{
 			string temp_file = ProjectDir + textBox_project.Text + Form1.temp_data;
 			string fit_temp_file = ProjectDir + textBox_project.Text + Form1.fit_temp_data;
-			string temp = ProjectDir + textBox_project.Text + @"\temp.dat";
+			string temp = ProjectDir + textBox_project.Text + "/temp.dat";
 			string ori_file = ProjectDir + textBox_project.Text + Form1.texture_data;
 			string fit_file = ProjectDir + textBox_project.Text + Form1.fit_texture_data;
 

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
+using Microsoft.Win32;
 
 namespace Control_Panel_X_TEX
 {
@@ -19,26 +20,26 @@ namespace Control_Panel_X_TEX
         /// <summary>
         /// This path is relative to the working directory, as are the Materials_Data paths below.
         /// </summary>
-        private const string ProjectDir = @"Projects\";
+        private const string ProjectDir = "Projects/";
         /// <summary>
-        /// These names start with a backslash so they can be appended to a directory path that has
+        /// These names start with a slash so they can be appended to a directory path that has
         /// no trailing separator.
         /// </summary>
-        private const string pole_figure_data = @"\x_tex_pole_figure_data.dat";
-        private const string experimental_data = @"\x_tex_experimental_data.dat";
-        private const string texture_data = @"\x_tex_texture_data.dat";
-        private const string temp_data = @"\x_tex_temp.dat";
-        private const string hkl_data = @"\x_tex_hkl_data.dat";
-        private const string plot_data = @"\x_tex_plot_data.dat";
-        private const string scan_data = @"\x_tex_scan_data.dat";
-        private const string fit_temp_data = @"\x_tex_temp_fitted.dat";
-        private const string fit_texture_data = @"\x_tex_texture_data_fitted.dat";
+        private const string pole_figure_data = "/x_tex_pole_figure_data.dat";
+        private const string experimental_data = "/x_tex_experimental_data.dat";
+        private const string texture_data = "/x_tex_texture_data.dat";
+        private const string temp_data = "/x_tex_temp.dat";
+        private const string hkl_data = "/x_tex_hkl_data.dat";
+        private const string plot_data = "/x_tex_plot_data.dat";
+        private const string scan_data = "/x_tex_scan_data.dat";
+        internal const string fit_temp_data = "/x_tex_temp_fitted.dat";
+        internal const string fit_texture_data = "/x_tex_texture_data_fitted.dat";
         
-        private const string atomic_data = @"Materials_Data\x_tex_atomic_sc_f_data.dat";
-        private const string crystal_data = @"Materials_Data\x_tex_crystal_data.dat";
-        private const string material_list = @"Materials_Data\x_tex_material_list.dat";
+        private const string atomic_data = "Materials_Data/x_tex_atomic_sc_f_data.dat";
+        private const string crystal_data = "Materials_Data/x_tex_crystal_data.dat";
+        private const string material_list = "Materials_Data/x_tex_material_list.dat";
 
-        private const string default_file = @"Materials_Data\default.dat";
+        private const string default_file = "Materials_Data/default.dat";
 
         /// <summary>
         /// A fixed en-US culture gives a culture-independent "." decimal separator for all
@@ -63,8 +64,11 @@ namespace Control_Panel_X_TEX
             public double gamma;
             public double fraction;
             public double FWHM;
-            public double measured;
+            public string measured;
             public string subpeaks;
+            public int sorszam;
+            public string type;
+            public string fiber_axis;
         };
 
         private string Filename;
@@ -339,10 +343,35 @@ namespace Control_Panel_X_TEX
             catch { }
         }
         /// <summary>
+        /// Sets dotNET from the Release value that .NET Framework 4.5 or later leaves in the
+        /// registry. Where the key is missing, as under Mono, it says that none was detected.
+        /// </summary>
+        private static void Get45or451FromRegistry()
+        {
+            using (RegistryKey ndpKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\NET Framework Setup\NDP\v4\Full\"))
+            {
+                object release = ndpKey?.GetValue("Release");
+                if (release == null)
+                {
+                    dotNET = ".NET Framework Version 4.5 or later is not detected.";
+                    return;
+                }
+                int key = (int)release;
+                string version = key >= 528040 ? "4.8 or later" : key >= 461808 ? "4.7.2" : key >= 461308 ? "4.7.1" :
+                    key >= 460798 ? "4.7" : key >= 394802 ? "4.6.2" : key >= 394254 ? "4.6.1" : key >= 393295 ? "4.6" :
+                    key >= 379893 ? "4.5.2" : key >= 378675 ? "4.5.1" : "4.5";
+                dotNET = ".NET Framework Version: " + version;
+            }
+        }
+        private void TransparetBackground(Label label)
+        {
+            label.BackColor = Color.Transparent;
+        }
+        /// <summary>
         /// This returns whether the file exists. The flags choose whether to report existence,
         /// report absence, or close the form when the file is missing.
         /// </summary>
-        private bool file_exist(string filename, bool show_exist, bool show_notexist, bool closeapp)
+        private bool file_exist(string filename, bool show_exist, bool show_notexist = false, bool closeapp = false)
         {
             if (File.Exists(filename))
             {
@@ -381,7 +410,7 @@ namespace Control_Panel_X_TEX
             }
             return MyReturnVal;
         }
-        private bool ValidateDoubleTextbox(TextBox textbox, bool negativeAllowed, bool showToolTip)
+        private bool ValidateDoubleTextbox(TextBox textbox, bool negativeAllowed = false, bool showToolTip = false)
         {
             if (textbox.Text.Length > 0) //textboxes empty or not
             {
@@ -433,7 +462,7 @@ namespace Control_Panel_X_TEX
             // colour.
             return false;//textboxes empty
         }
-        private bool ValidateIntTextbox(TextBox textbox, bool negativeAllowed, bool showToolTip)
+        private bool ValidateIntTextbox(TextBox textbox, bool negativeAllowed = false, bool showToolTip = false)
         {
             if (textbox.Text.Length > 0) //textboxes empty or not
             {
@@ -477,7 +506,7 @@ namespace Control_Panel_X_TEX
             }
             return false;//textboxes empty
         }
-        private bool ValidateDoubleString(string text, bool negativeAllowed, bool showToolTip, string parameter)
+        private bool ValidateDoubleString(string text, bool negativeAllowed = false, bool showToolTip = false, string parameter = "")
         { 
             if (text.Length > 0) //textboxes empty or not
             {
