@@ -452,6 +452,11 @@ namespace Control_Panel_X_TEX
             }
         }
 
+        private void checkBox_tooltips_CheckedChanged(object sender, EventArgs e)
+        {
+            toolTip_for_labels.Active = checkBox_tooltips.Checked;
+        }
+
         protected override void Dispose(bool disposing)
         {
             // components holds the designer-created components. It is disposed only on an explicit
