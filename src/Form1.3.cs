@@ -484,6 +484,41 @@ namespace Control_Panel_X_TEX
 			}
 		}
 
+
+		private void button_Taylor_Click(object sender, System.EventArgs e)
+		{
+			if (ValidateTaylor())
+			{
+				// Write data to file:
+				writeAll("n");
+
+				button_plot_detector.Enabled = true;
+				button_plot_pattern.Enabled = true;
+				button_plot_pole.Enabled = true;
+				button_scan.Enabled = true;
+				button_fit.Enabled = true;
+
+				string cmd = TaylorExeName;
+				string args = ProjectDir + textBox_project.Text;
+				try
+				{
+					new Process { StartInfo = { FileName = cmd, Arguments = args } }.Start();
+				}
+
+				catch (Win32Exception ex)
+				{
+					MessageBox.Show("Warning!\nAn error occurred when opening x_tex_taylor.exe\n" + ex.Message + "\nError code: " + ex.ErrorCode +".", "Error when opening", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+				}
+				catch (Exception ex)
+				{
+					MessageBox.Show("Error!\nUnexpected error occurred when starting application x_tex_taylor.exe\n" + ex.Message , "Error when starting", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+				}
+			}
+			else
+			{
+				MessageBox.Show("Empty field or wrong value!", "Error", MessageBoxButtons.OK, MessageBoxIcon.Stop);
+			}
+		}
                 
 		private void button_plot_detector_Click(object sender, System.EventArgs e)
 		{

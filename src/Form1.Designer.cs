@@ -428,6 +428,7 @@ namespace Control_Panel_X_TEX
             this.button_Taylor.TabIndex = 36;
             this.button_Taylor.Text = "Taylor";
             this.button_Taylor.Enabled = false;
+            this.button_Taylor.Click += new System.EventHandler(this.button_Taylor_Click);
             this.label_plot.Location = new Point(630, 8);
             this.label_plot.Size = new Size(290, 18);
             this.label_plot.Text = "2D detector image and 1D pattern";

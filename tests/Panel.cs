@@ -99,6 +99,20 @@ static class Panel
         return Path.Combine(Directory.GetCurrentDirectory(), "Projects", name);
     }
 
+    /// <summary>Waits until no program started on the project's folder runs any more.</summary>
+    public static void WaitForPrograms(string name)
+    {
+        for (int i = 0; i < 200 && Directory.GetDirectories("/proc").Any(p => Started(p, "Projects/" + name)); i++)
+            System.Threading.Thread.Sleep(50);
+    }
+
+    static bool Started(string process, string argument)
+    {
+        try { return File.ReadAllText(process + "/cmdline").Split('\0').Contains(argument); }
+        catch (IOException) { return false; }
+        catch (UnauthorizedAccessException) { return false; }
+    }
+
     public static void Delete(string name)
     {
         if (Directory.Exists(Folder(name))) Directory.Delete(Folder(name), true);
