@@ -490,15 +490,20 @@ namespace Control_Panel_X_TEX
 
             if (file_exist(filepath, false))
             {
+                FileStream fs = null;
+                texture_type[] texture_old = (texture_type[])texture.Clone();
+                int num_text_old = num_text;
+                double f0_old = f0;
                 try
                 {
-                    FileStream fs = new FileStream(filepath, FileMode.Open);
+                    fs = new FileStream(filepath, FileMode.Open);
                     StreamReader r = new StreamReader(fs);
 
                     line = r.ReadLine();
                     // num_text and f0 are assigned before the per-component lines are parsed. If a
                     // later line is missing or malformed, the parse throws and the catch below
-                    // leaves these fields updated, but the list and buttons are not.
+                    // closes the file, puts the components, num_text and f0 back and hands the
+                    // error on to the caller's warning.
                     this.num_text = Int32.Parse(line);
                     line = r.ReadLine();
                     this.f0 = Double.Parse(line, cultureUS);
@@ -565,7 +570,9 @@ namespace Control_Panel_X_TEX
                 }
                 catch (Exception)
                 {
-
+                    if (fs != null) fs.Close();
+                    texture = texture_old; num_text = num_text_old; f0 = f0_old;
+                    throw;
                 }
             }
         }
@@ -606,8 +613,9 @@ namespace Control_Panel_X_TEX
                     FileStream fs = new FileStream(filepath, FileMode.Open);
                     StreamReader r = new StreamReader(fs);
 
-                    // Lines are appended to whatever textBox_hkl already holds. Blank lines are
-                    // dropped, and each kept line is trimmed and ended with "\r\n".
+                    // The lines replace what textBox_hkl held. Blank lines are dropped, and each
+                    // kept line is trimmed and ended with "\r\n".
+                    textBox_hkl.Text = "";
                     while (r.EndOfStream == false)
                     {
                         line = r.ReadLine();

@@ -360,7 +360,6 @@ namespace Control_Panel_X_TEX
         {
             // The tip is anchored to textBox_free_f, not to the clicked label, and stays for 3000
             // ms.
-            ToolTip tt = new ToolTip();
             string text = "f_r = " + f0.ToString();
             tt.Show(text, textBox_free_f, 3000);
         }
@@ -413,12 +412,12 @@ namespace Control_Panel_X_TEX
                 }
 
                 // Snaps an out-of-range counter to the nearer end. With num_text = 5, a value of 7
-                // (index 6) gives dif_first = 0 and dif_last = 4, so the counter goes to 5. A
-                // value of 0 (index -1) gives 7 and 3, so it goes to 1. When the new value
+                // (index 6) gives dif_first = 2 and dif_last = 6, so the counter goes to 5. A
+                // value of 0 (index -1) gives 5 and 1, so it goes to 1. When the new value
                 // differs, setting Value raises ValueChanged again, and this handler runs with an
                 // index in range.
-                int dif_first = Math.Abs((num_text - index + 1));
-                int dif_last = Math.Abs((1 - index + 1));
+                int dif_first = Math.Abs((num_text - index - 1));
+                int dif_last = Math.Abs((1 - index - 1));
                 if (dif_first < dif_last)
                 {
                     numericUpDown_edit.Value = num_text;
@@ -440,7 +439,6 @@ namespace Control_Panel_X_TEX
         {
             try
             {
-                ToolTip tt2 = new ToolTip();
                 tt2.AutoPopDelay = 3000;
                 tt2.InitialDelay = 500;
                 tt2.ReshowDelay = 200;

@@ -83,6 +83,9 @@ namespace Control_Panel_X_TEX
         private texture_type[] texture = new texture_type[max_texture];
         private int num_text = 0;
         private double f0 = 1.00;
+        // The tips of label_f and of the project box, made once and reused on each click or hover.
+        private ToolTip tt = new ToolTip();
+        private ToolTip tt2 = new ToolTip();
 
         /* ***** Controls ***** */
         private System.ComponentModel.IContainer components;
@@ -957,6 +960,7 @@ namespace Control_Panel_X_TEX
                     ValidateDoubleTextbox(textBox_det_resolution, false, false) &&
                     ValidateDoubleTextbox(textBox_contrast, false, false) &&
                     ValidateDoubleTextbox(textBox_fwhm_peaks, false, false) &&
+                    ValidateDoubleTextbox(textBox_range, false, false) &&
                     ValidateDoubleTextbox(textBox_R, false, false) &&
                     ValidateDoubleTextbox(textBox_LP, false, false) &&
                     ValidateDoubleTextbox(textBox_int_band, true, false) &&

@@ -50,6 +50,7 @@ public class JobsTests
     [Fact]
     public void EditFillsTheFieldsOfTheChosenComponentAndChangesIt()
     {
+        using (Dialogs dialogs = new Dialogs())
         using (Form1 form = Panel.Start())
         {
             Panel.AddComponent(form, "0.3", "10");
@@ -61,6 +62,10 @@ public class JobsTests
             Panel.Click(form, "button_edit");
             Assert.Equal("fraction \t =  0.5", Panel.Get<ListBox>(form, "listBox_texture").Items[1]);
             Assert.Equal("0.3", Panel.Text(form, "textBox_free_f"));
+            // One past the last component snaps back to the last one.
+            Panel.Get<NumericUpDown>(form, "numericUpDown_edit").Value = 3;
+            Assert.Equal(2, Panel.Get<NumericUpDown>(form, "numericUpDown_edit").Value);
+            Assert.StartsWith("Error: Wrong Edit index: 3", dialogs.All);
         }
     }
 
@@ -148,6 +153,8 @@ public class JobsTests
         using (Dialogs dialogs = new Dialogs(DialogResult.OK, pick))
         using (Form1 form = Panel.Start())
         {
+            // The hkl list of the opened project replaces what the box held.
+            Panel.Type(form, "textBox_hkl", "311\r\n");
             Panel.Click(form, "button_open");
             Assert.Equal(Path.Combine(Directory.GetCurrentDirectory(), "Projects"), start);
             Assert.StartsWith("Project: Filename:\nCu.xtex\n\nDirectory:\ntest_open", dialogs.All);

@@ -56,17 +56,19 @@ public class ProgramsTests
         Run("button_Taylor", "test_taylor");
     }
 
-    [Fact]
-    public void TaylorStopsOnAnEmptyMaterial()
+    [Theory]
+    [InlineData("button_Taylor", "comboBox_material", "")]
+    [InlineData("button_plot_detector", "textBox_range", "-1")]
+    public void AProgramStopsOnAWrongField(string button, string field, string value)
     {
         using (Dialogs dialogs = new Dialogs())
-        using (Form1 form = Panel.FilledProject("test_taylor_empty"))
+        using (Form1 form = Panel.FilledProject("test_wrong_field"))
         {
-            Panel.Type(form, "comboBox_material", "");
-            Panel.Click(form, "button_Taylor");
+            Panel.Type(form, field, value);
+            Panel.Click(form, button);
             Assert.Equal("Error: Empty field or wrong value!", dialogs.All);
-            Assert.Equal(System.Drawing.Color.LightPink, Panel.Get<ComboBox>(form, "comboBox_material").BackColor);
-            Assert.False(Directory.Exists(Panel.Folder("test_taylor_empty")));
+            Assert.Equal(System.Drawing.Color.LightPink, Panel.Get<Control>(form, field).BackColor);
+            Assert.False(Directory.Exists(Panel.Folder("test_wrong_field")));
         }
     }
 
