@@ -400,7 +400,7 @@ namespace Control_Panel_X_TEX
                 textBox_beta.Text = texture[index].beta.ToString();
                 textBox_gamma.Text = texture[index].gamma.ToString();
                 textBox_FWHM.Text = texture[index].FWHM.ToString();
-                comboBox_measured.Text = texture[index].measured.ToString();
+                comboBox_measured.Text = texture[index].measured;
             }
             else
             {
@@ -408,7 +408,7 @@ namespace Control_Panel_X_TEX
                 // the counter is still snapped, but silently.
                 if ((listBox_texture.Items.Count > 0) && (num_text > 0))
                 {
-                    System.Windows.Forms.MessageBox.Show("Wrong Edit index: " + (index + 1).ToString() + "\nIt has to be larger than 0 and smaller than " + (num_text + 1).ToString(), "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    MessageBox.Show("Wrong Edit index: " + (index + 1).ToString() + "\nIt has to be larger than 0 and smaller than " + (num_text + 1).ToString(), "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
 
                 // Snaps an out-of-range counter to the nearer end. With num_text = 5, a value of 7
@@ -416,8 +416,8 @@ namespace Control_Panel_X_TEX
                 // value of 0 (index -1) gives 5 and 1, so it goes to 1. When the new value
                 // differs, setting Value raises ValueChanged again, and this handler runs with an
                 // index in range.
-                int dif_first = Math.Abs((num_text - index - 1));
-                int dif_last = Math.Abs((1 - index - 1));
+                int dif_first = Math.Abs(num_text - index - 1);
+                int dif_last = Math.Abs(1 - index - 1);
                 if (dif_first < dif_last)
                 {
                     numericUpDown_edit.Value = num_text;

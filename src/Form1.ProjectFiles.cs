@@ -1,5 +1,3 @@
-#region
-
 using System;
 using System.IO;
 using System.Windows.Forms;
@@ -7,8 +5,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq;
 using System.Text.RegularExpressions;
-
-#endregion
 
 namespace Control_Panel_X_TEX
 {
@@ -79,7 +75,7 @@ namespace Control_Panel_X_TEX
 
                 // The wavelength combo box is editable, so its free text is validated as a number
                 // like the other fields.
-                if (ValidateDoubleString(comboBox_wavelength.Text.ToString()))
+                if (ValidateDoubleString(comboBox_wavelength.Text))
                     comboBox_wavelength.BackColor = Color.White;
                 else comboBox_wavelength.BackColor = Color.LightPink;
 
@@ -165,7 +161,7 @@ namespace Control_Panel_X_TEX
                             ValidateDoubleTextbox(textBox_rot_z_max, true) &&
                             ValidateDoubleTextbox(textBox_delta_rot) &&
                             ValidateDoubleTextbox(textBox_tolerance) &&
-                            ValidateDoubleString(comboBox_wavelength.Text.ToString()) &&
+                            ValidateDoubleString(comboBox_wavelength.Text) &&
                             ValidateDoubleTextbox(textBox_R) &&
                             comboBox_material.Text.Length > 0 &&
                             CompareMinMaxTextBoxes(textBox_rot_y_min, textBox_rot_y_max, false, label21, label22)) &&
@@ -203,7 +199,7 @@ namespace Control_Panel_X_TEX
                     textBox_R.BackColor = Color.White;
                 else textBox_R.BackColor = Color.LightPink;
 
-                if (ValidateDoubleString(comboBox_wavelength.Text.ToString()))
+                if (ValidateDoubleString(comboBox_wavelength.Text))
                     comboBox_wavelength.BackColor = Color.White;
                 else comboBox_wavelength.BackColor = Color.LightPink;
 
@@ -215,7 +211,7 @@ namespace Control_Panel_X_TEX
                 // The fit check is lighter than the scan check: no scan angles, ranges, tolerance
                 // or step are required.
                 return (listBox_texture.Items.Count > 0 && comboBox_material.Text.Length > 0 && textBox_project.Text.Length > 0 &&
-                        ValidateDoubleTextbox(textBox_R) && ValidateDoubleString(comboBox_wavelength.Text.ToString()) &&
+                        ValidateDoubleTextbox(textBox_R) && ValidateDoubleString(comboBox_wavelength.Text) &&
                         textBox_hkl.Text.Length > 0);
             }
             catch
@@ -430,8 +426,8 @@ namespace Control_Panel_X_TEX
 
             // The count comes from textBox_num_text, which can differ from num_text used for
             // temp_data.
-            line = "Num. Text. Comp. = " + textBox_num_text.Text; w.WriteLine(line.ToString());
-            line = "-----------------"; w.WriteLine(line.ToString());
+            line = "Num. Text. Comp. = " + textBox_num_text.Text; w.WriteLine(line);
+            line = "-----------------"; w.WriteLine(line);
             foreach (var item in listBox_texture.Items)
             {
                 w.WriteLine(item.ToString());
@@ -537,7 +533,7 @@ namespace Control_Panel_X_TEX
                     textBox_free_f.Text = f0.ToString(cultureUS);
                     // NumericUpDown throws when Value lies outside its Minimum..Maximum. The outer
                     // catch then skips the button enabling and the list rebuild.
-                    numericUpDown_edit.Value = (decimal)(num_text);
+                    numericUpDown_edit.Value = num_text;
                     numericUpDown_edit.Enabled = true;
                     button_edit.Enabled = true;
                     button_remove.Enabled = true;

@@ -300,7 +300,7 @@ namespace Control_Panel_X_TEX
             {
                 // This parses with the current culture, not cultureUS. A failure here is taken to
                 // mean the system decimal separator is a comma, which triggers the warning below.
-                double a = double.Parse(textBox_free_f.Text);
+                double.Parse(textBox_free_f.Text);
             }
             catch (Exception)
             {
@@ -475,7 +475,7 @@ namespace Control_Panel_X_TEX
                     // Any text longer than one character that starts with '0' is rejected, e.g.
                     // "01" and "00". A single "0" passes, and "-1" is not affected because it
                     // starts with '-'.
-                    if(textbox.Text.Length > 1 && ((textbox.Text.ToCharArray()[0])=='0'))//two-digit may not strat with 0
+                    if(textbox.Text.Length > 1 && textbox.Text[0] == '0')//two-digit may not strat with 0
                     {
                         ToolTip t = new ToolTip();
                         if (showToolTip)
@@ -843,7 +843,7 @@ namespace Control_Panel_X_TEX
                 }
                 // The wavelength combo box is checked as a string with no comma conversion, so
                 // "1,54" is marked invalid rather than corrected.
-                if (ValidateDoubleString(comboBox_wavelength.Text.ToString(), false, false, "") == false)
+                if (ValidateDoubleString(comboBox_wavelength.Text, false, false, "") == false)
                 {
                     comboBox_wavelength.BackColor = Color.LightPink;
                 }
@@ -950,7 +950,7 @@ namespace Control_Panel_X_TEX
                     ValidateDoubleTextbox(textBox_alpha_sample, true, false) &&
                     ValidateDoubleTextbox(textBox_beta_sample, true, false) &&
                     ValidateDoubleTextbox(textBox_gamma_sample, true, false) &&
-                    ValidateDoubleString(comboBox_wavelength.Text.ToString(), false, false, "") &&
+                    ValidateDoubleString(comboBox_wavelength.Text, false, false, "") &&
                     textBox_hkl.Text.Length > 0 &&
                     ValidateDoubleTextbox(textBox_min2th, false, false) &&
                     ValidateDoubleTextbox(textBox_max2th, false, false) &&
