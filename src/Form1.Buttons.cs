@@ -109,11 +109,11 @@ namespace Control_Panel_X_TEX
 							// The reads above have already used the name with spaces. Only later
 							// uses of textBox_project.Text, such as the launched tools' arguments
 							// and the saves, see the underscored name.
-							string pr_mame = Regex.Replace(project_name, @"\s+", "_");
+							string pr_name = Regex.Replace(project_name, @"\s+", "_");
 
 							if(MessageBox.Show("Directory:\n"+project_name+"\n\ncontains white space(s).\n\n Replace space(s) with '_' and continue?", "whitespace in project name", MessageBoxButtons.OKCancel, MessageBoxIcon.Warning) == DialogResult.OK)
 							{
-								textBox_project.Text = pr_mame;
+								textBox_project.Text = pr_name;
 							}
 						}
 					}

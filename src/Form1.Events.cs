@@ -361,7 +361,7 @@ namespace Control_Panel_X_TEX
             // The tip is anchored to textBox_free_f, not to the clicked label, and stays for 3000
             // ms.
             string text = "f_r = " + f0.ToString();
-            tt.Show(text, textBox_free_f, 3000);
+            toolTip_f.Show(text, textBox_free_f, 3000);
         }
 
         private void Form1_KeyDown(object sender, KeyEventArgs e)
@@ -412,13 +412,13 @@ namespace Control_Panel_X_TEX
                 }
 
                 // Snaps an out-of-range counter to the nearer end. With num_text = 5, a value of 7
-                // (index 6) gives dif_first = 2 and dif_last = 6, so the counter goes to 5. A
+                // (index 6) gives dif_last = 2 and dif_first = 6, so the counter goes to 5. A
                 // value of 0 (index -1) gives 5 and 1, so it goes to 1. When the new value
                 // differs, setting Value raises ValueChanged again, and this handler runs with an
                 // index in range.
-                int dif_first = Math.Abs(num_text - index - 1);
-                int dif_last = Math.Abs(1 - index - 1);
-                if (dif_first < dif_last)
+                int dif_last = Math.Abs(num_text - index - 1);
+                int dif_first = Math.Abs(1 - index - 1);
+                if (dif_last < dif_first)
                 {
                     numericUpDown_edit.Value = num_text;
                 }
@@ -439,11 +439,11 @@ namespace Control_Panel_X_TEX
         {
             try
             {
-                tt2.AutoPopDelay = 3000;
-                tt2.InitialDelay = 500;
-                tt2.ReshowDelay = 200;
-                tt2.ShowAlways = true;
-                tt2.SetToolTip(textBox_project, textBox_project.Text);
+                toolTip_project.AutoPopDelay = 3000;
+                toolTip_project.InitialDelay = 500;
+                toolTip_project.ReshowDelay = 200;
+                toolTip_project.ShowAlways = true;
+                toolTip_project.SetToolTip(textBox_project, textBox_project.Text);
             }
             catch
             {

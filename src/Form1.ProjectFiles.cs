@@ -345,7 +345,7 @@ namespace Control_Panel_X_TEX
         }
 
         /// <summary>
-        /// Write ProjectDir>name>...detector.dat file
+        /// Write ProjectDir>name>...experimental_data.dat file
         /// </summary>
         /// <param name="name"></param>
         private void write_experimental(string name)
@@ -378,7 +378,7 @@ namespace Control_Panel_X_TEX
         }
 
         /// <summary>
-        /// Read ProjectDir>name>...detector.dat file
+        /// Read ProjectDir>name>...experimental_data.dat file
         /// </summary>
         /// <param name="name"></param>
         private void read_experimental(string name)
@@ -696,7 +696,7 @@ namespace Control_Panel_X_TEX
         }
 
         /// <summary>
-        /// Read*ProjectDir>name>...plot.dat file
+        /// Read ProjectDir>name>...plot.dat file
         /// </summary>
         /// <param name="name"></param>
         private void read_plot(string name)

@@ -84,8 +84,8 @@ namespace Control_Panel_X_TEX
         private int num_text = 0;
         private double f0 = 1.00;
         // The tips of label_f and of the project box, made once and reused on each click or hover.
-        private ToolTip tt = new ToolTip();
-        private ToolTip tt2 = new ToolTip();
+        private ToolTip toolTip_f = new ToolTip();
+        private ToolTip toolTip_project = new ToolTip();
 
         /* ***** Controls ***** */
         private System.ComponentModel.IContainer components;
